@@ -1,0 +1,22 @@
+using EntityStates.Commando.CommandoWeapon;
+
+namespace KratosMod
+{
+    // Blades of Chaos — a wide, multi-hit chain sweep built on the vanilla shotgun state.
+    public class BladesOfChaosState : FireShotgun
+    {
+        public override void OnEnter()
+        {
+            // These are static fields on the base state and are not reset after this.
+            FireShotgun.damageCoefficient = 1.4f;   // per pellet
+            // 8 pellets at 1.4 each gives the described 8x140%.
+            FireShotgun.bulletCount = 8;
+            FireShotgun.baseMaxDuration = 0.9f;
+            FireShotgun.baseMinDuration = 0.55f;
+            FireShotgun.force = 180f;
+            FireShotgun.recoilAmplitude = 0.4f;
+            FireShotgun.spreadBloomValue = 8f;
+            base.OnEnter();
+        }
+    }
+}
