@@ -41,12 +41,11 @@ kratos.healthComponent.health = 100f;
 foreach (GenericSkill skill in new[] { skills.primary, skills.secondary, skills.utility, skills.special })
 {
     int shots = BulletAttack.fired.Count;
-    Console.Write($"\n{Language.GetString(skill.skillDef.skillNameToken)}: cooldown {skill.skillDef.baseRechargeInterval} s, icon {skill.skillDef.icon.name}, ");
-    Console.WriteLine($"health {kratos.healthComponent.health}, used {skill.ExecuteIfReady()}");
+    Console.Write($"\n{Language.GetString(skill.skillDef.skillNameToken)}: cooldown {skill.skillDef.baseRechargeInterval} s, icon {skill.skillDef.icon.name}, health {kratos.healthComponent.health}, used {skill.ExecuteIfReady()}");
     EntityState state = EntityStateMachine.FindByCustomName(kratos.gameObject, "Weapon").state;
-    if (skill == skills.utility) Console.WriteLine($"  Blades of Chaos during it taken: {skills.secondary.ExecuteIfReady()}");
+    if (skill == skills.utility) Console.Write($", Blades of Chaos during it taken: {skills.secondary.ExecuteIfReady()}");
     while (state.outer.state == state) state.outer.FixedUpdate();
-    Console.WriteLine($"  ran {state.fixedAge:0.00} s, health {kratos.healthComponent.health}");
+    Console.WriteLine($", health after {kratos.healthComponent.health}, ran {state.fixedAge:0.00} s");
     BulletAttack.fired.Skip(shots).ToList().ForEach(shot => Console.WriteLine($"  shot: damage {shot.damage}, force {shot.force}"));
 }
 Console.WriteLine($"\nBuffs: {string.Join(", ", kratos.timedBuffs.Select(b => $"{b.Key.name} {b.Value} s"))}\nSounds: " +

@@ -101,8 +101,8 @@ namespace KratosMod
             _spartanRage = MakeSkill("KratosSpartanRage", "KRATOS_RAGE", new SerializableEntityStateType(typeof(SpartanRageState)), "Weapon", 14f, InterruptPriority.PrioritySkill);
             _bladeOfOlympus = MakeSkill("KratosBladeOfOlympus", "KRATOS_OLYMPUS", new SerializableEntityStateType(typeof(BladeOfOlympusState)), "Weapon", 10f, InterruptPriority.Skill);
 
-            // Each slot's skill family is overwritten in place, so that slot offers only this
-            // variant.
+            // Each slot gets a family of its own, so that slot offers only this variant while the
+            // stock Mercenary, which shares the original families, keeps its own.
             ReplaceSlot(skills.primary, _axeThrow);
             ReplaceSlot(skills.secondary, _bladesOfChaos);
             ReplaceSlot(skills.utility, _spartanRage);
@@ -197,15 +197,16 @@ namespace KratosMod
         }
 
         /// <summary>
-        /// Replaces every variant in the slot's family and sets the base skill so the body uses the
-        /// new def right away.
+        /// Gives the slot a new family holding only this def and sets the base skill so the body uses
+        /// the new def right away.
         /// </summary>
         private static void ReplaceSlot(GenericSkill slot, SkillDef def)
         {
-            SkillFamily family = slot.skillFamily;
+            SkillFamily family = ScriptableObject.CreateInstance<SkillFamily>();
             // Empty unlockable name leaves the variant unlocked from the start.
             family.variants = new[] { new SkillFamily.Variant { skillDef = def, unlockableName = string.Empty } };
             family.defaultVariantIndex = 0;
+            slot.skillFamily = family;
             slot.SetBaseSkill(def);
         }
 

@@ -95,8 +95,7 @@ namespace EntityStates
 
     public class BaseSkillState : EntityState { }
 
-    // The Commando weapon states' common part: bullets of a share of the body's damage, then back to
-    // main once the duration, scaled by attack speed, has passed.
+    // Fires bullets, then goes back to main once the duration, scaled by attack speed, has passed.
     public class BaseState : EntityState
     {
         protected float duration;

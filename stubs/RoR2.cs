@@ -193,7 +193,6 @@ namespace RoR2
             GenericSkill[] skills = new[] { "Primary", "Secondary", "Utility", "Special" }.Select(slot =>
             {
                 SkillDef def = ScriptableObject.CreateInstance<SkillDef>();
-                def.skillName = "Merc" + slot;
                 def.icon = new Sprite { name = "texMerc" + slot + "Icon" };
                 GenericSkill skill = body.AddComponent<GenericSkill>();
                 skill.skillFamily = ScriptableObject.CreateInstance<SkillFamily>();

@@ -11,8 +11,7 @@ namespace UnityEngine
     {
         public string name;
 
-        // Copies the object and its children; the copy's references into the original point at the
-        // copy's own parts, while assets outside it stay shared.
+        // The copy's references into the original point at its own parts; assets stay shared.
         public static GameObject Instantiate(GameObject original)
         {
             Dictionary<Object, Object> copies = new Dictionary<Object, Object>();

@@ -74,7 +74,9 @@ namespace KratosMod.Tests
             Assert.Equal(246f, kratos.maxHealth, 3);
             kratos.level = 11f;
             Assert.Equal(1.36f, kratos.attackSpeed, 3);
-            Assert.Equal(110f, BodyCatalog.FindBodyPrefab("MercenaryBody").GetComponent<CharacterBody>().baseMaxHealth);
+            GameObject merc = BodyCatalog.FindBodyPrefab("MercenaryBody");
+            Assert.Equal(110f, merc.GetComponent<CharacterBody>().baseMaxHealth);
+            Assert.All(Skills(merc), s => Assert.StartsWith("texMerc", Assert.Single(s.skillFamily.variants).skillDef.icon.name));
         }
 
         [Fact]
