@@ -40,8 +40,9 @@ namespace UnityEngine
             copies[original.transform] = copy.transform;
             foreach (Component component in original.components.Where(c => !(c is Transform)))
             {
-                copies[component] = (Component)component.MemberwiseClone();
-                copy.components.Add((Component)copies[component]);
+                Component part = (Component)component.MemberwiseClone();
+                copies[component] = part;
+                copy.components.Add(part);
             }
             foreach (Transform child in original.transform.children)
             {
