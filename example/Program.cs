@@ -25,16 +25,9 @@ Logger.Messages.ForEach(Console.WriteLine);
 SurvivorDef survivor = SurvivorCatalog.survivorDefs.First(s => s.cachedName == "Kratos");
 CharacterBody kratos = MasterCatalog.FindMasterPrefab("KratosMaster").GetComponent<CharacterMaster>().SpawnBody();
 Console.WriteLine(string.Join("\n", new[] { survivor.displayNameToken, kratos.subtitleNameToken, survivor.descriptionToken }.Select(Language.GetString)));
-foreach (float level in new[] { 11f, 1f })
-{
-    kratos.level = level;
-    Console.WriteLine($"Level {level}: health {kratos.maxHealth}, damage {kratos.damage}, attack speed {kratos.attackSpeed}");
-}
-foreach (GameObject body in new[] { survivor.bodyPrefab, BodyCatalog.FindBodyPrefab("MercenaryBody") })
-{
-    var materials = body.GetComponent<ModelLocator>().modelTransform.GetComponentsInChildren<Renderer>().SelectMany(r => r.sharedMaterials);
-    Console.WriteLine($"{body.name} textures: {string.Join(", ", materials.Select(m => m.GetTexture("_MainTex").name))}");
-}
+Console.WriteLine($"Health {kratos.maxHealth}, damage {kratos.damage}, attack speed {kratos.attackSpeed}");
+var materials = kratos.GetComponent<ModelLocator>().modelTransform.GetComponentsInChildren<Renderer>().SelectMany(r => r.sharedMaterials);
+Console.WriteLine($"Textures: {string.Join(", ", materials.Select(m => m.GetTexture("_MainTex").name))}");
 
 SkillLocator skills = kratos.GetComponent<SkillLocator>();
 kratos.healthComponent.health = 100f;
@@ -49,4 +42,4 @@ foreach (GenericSkill skill in new[] { skills.primary, skills.secondary, skills.
     BulletAttack.fired.Skip(shots).ToList().ForEach(shot => Console.WriteLine($"  shot: damage {shot.damage}, force {shot.force}"));
 }
 Console.WriteLine($"\nBuffs: {string.Join(", ", kratos.timedBuffs.Select(b => $"{b.Key.name} {b.Value} s"))}\nSounds: " +
-    string.Join(", ", Util.playedSounds) + "\nAnimations: " + string.Join(", ", EntityState.playedAnimations) + "\nChat: " + string.Join("\n", Chat.log));
+    string.Join(", ", Util.playedSounds) + "\nChat: " + string.Join("\n", Chat.log));

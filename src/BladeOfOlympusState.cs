@@ -5,10 +5,14 @@ namespace KratosMod
     // Blade of Olympus — a rapid five-thrust barrage built on the vanilla barrage state.
     public class BladeOfOlympusState : FireBarrage
     {
+        // The shared static fields as they were on entry, put back on exit for other users of the
+        // barrage state.
+        private (float, int, float, float, float, float, float, float, float) stock;
+
         public override void OnEnter()
         {
-            // These static fields stay changed for other users of the barrage state; 5 shots at
-            // 1.8 is the described 5x180%.
+            stock = (damageCoefficient, baseBulletCount, baseDurationBetweenShots, force, bulletRadius, minSpread, maxSpread, recoilAmplitude, spreadBloomValue);
+            // 5 shots at 1.8 is the described 5x180%.
             FireBarrage.damageCoefficient = 1.8f;
             FireBarrage.baseBulletCount = 5;
             FireBarrage.baseDurationBetweenShots = 0.16f;
@@ -19,6 +23,12 @@ namespace KratosMod
             FireBarrage.recoilAmplitude = 0.5f;
             FireBarrage.spreadBloomValue = 6f;
             base.OnEnter();
+        }
+
+        public override void OnExit()
+        {
+            base.OnExit();
+            (damageCoefficient, baseBulletCount, baseDurationBetweenShots, force, bulletRadius, minSpread, maxSpread, recoilAmplitude, spreadBloomValue) = stock;
         }
     }
 }

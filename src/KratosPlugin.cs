@@ -193,6 +193,7 @@ namespace KratosMod
             skill.forceSprintDuringState = false;
             skill.isCombatSkill = true;
             skill.mustKeyPress = false;
+            ContentAddition.AddSkillDef(skill);
             return skill;
         }
 
@@ -206,6 +207,7 @@ namespace KratosMod
             // Empty unlockable name leaves the variant unlocked from the start.
             family.variants = new[] { new SkillFamily.Variant { skillDef = def, unlockableName = string.Empty } };
             family.defaultVariantIndex = 0;
+            ContentAddition.AddSkillFamily(family);
             slot.skillFamily = family;
             slot.SetBaseSkill(def);
         }

@@ -79,6 +79,7 @@ namespace KratosMod
                 return null;
             }
 
+            using (stream)
             using (MemoryStream ms = new MemoryStream())
             {
                 stream.CopyTo(ms);

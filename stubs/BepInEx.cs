@@ -1,5 +1,4 @@
-// Stand-in for the BepInEx loader's plugin API: the plugin attributes keep their values, and every log
-// source writes into the loader's one log, where the start prints it and the tests read it.
+// Stand-in for the BepInEx loader's plugin API, with one log for every log source.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -12,12 +11,7 @@ namespace BepInEx
         public readonly string GUID, Name;
         public readonly Version Version;
 
-        public BepInPlugin(string GUID, string Name, string Version)
-        {
-            this.GUID = GUID;
-            this.Name = Name;
-            this.Version = new Version(Version);
-        }
+        public BepInPlugin(string GUID, string Name, string Version) => (this.GUID, this.Name, this.Version) = (GUID, Name, new Version(Version));
     }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
@@ -28,11 +22,7 @@ namespace BepInEx
         public readonly string DependencyGUID;
         public readonly DependencyFlags Flags;
 
-        public BepInDependency(string DependencyGUID, DependencyFlags Flags)
-        {
-            this.DependencyGUID = DependencyGUID;
-            this.Flags = Flags;
-        }
+        public BepInDependency(string DependencyGUID, DependencyFlags Flags) => (this.DependencyGUID, this.Flags) = (DependencyGUID, Flags);
     }
 
     public abstract class BaseUnityPlugin : MonoBehaviour { }

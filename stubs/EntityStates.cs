@@ -1,5 +1,4 @@
-// Stand-in for the game's entity states (EntityStates, EntityStates.Commando.CommandoWeapon): state
-// machines by name, the state catalog, skill states and the Commando weapon states that fire bullets.
+// Stand-in for the game's entity states (EntityStates, EntityStates.Commando.CommandoWeapon).
 using System;
 using System.Collections.Generic;
 using System.Linq;

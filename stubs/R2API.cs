@@ -1,9 +1,9 @@
-// Small working replacement for R2API: its modules as the loader finds them, prefab clones, and content
-// and language strings added to the stand-in game.
+// Small working replacement for R2API: its modules, prefab clones, content and language strings.
 using System.Collections.Generic;
 using BepInEx;
 using EntityStates;
 using RoR2;
+using RoR2.Skills;
 using UnityEngine;
 
 namespace R2API
@@ -40,6 +40,10 @@ namespace R2API
             SurvivorCatalog.survivorDefs.Add(survivorDef);
             return true;
         }
+
+        public static bool AddSkillDef(SkillDef skillDef) => SkillCatalog.skillDefs.Add(skillDef);
+
+        public static bool AddSkillFamily(SkillFamily skillFamily) => SkillCatalog.skillFamilies.Add(skillFamily);
 
         public static SerializableEntityStateType AddEntityState<T>(out bool wasAdded) where T : EntityState
         {

@@ -1,5 +1,4 @@
-// Stand-in for the game (RoR2, RoR2.Skills): its load, catalogs, language strings, bodies, masters,
-// skills, chat, sound and bullets, with the stock Mercenary laid out as the game ships it.
+// Stand-in for the game (RoR2, RoR2.Skills), with the stock Mercenary as the game ships it.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -21,6 +20,8 @@ namespace RoR2
             BodyCatalog.bodyPrefabs.Clear();
             MasterCatalog.masterPrefabs.Clear();
             SurvivorCatalog.survivorDefs.Clear();
+            SkillCatalog.skillDefs.Clear();
+            SkillCatalog.skillFamilies.Clear();
             EntityStateCatalog.stateTypes.Clear();
             Language.strings.Clear();
             Chat.log.Clear();
@@ -186,7 +187,6 @@ namespace RoR2
         {
             GameObject body = new GameObject("MercenaryBody");
             CharacterBody stats = body.AddComponent<CharacterBody>();
-            stats.baseNameToken = "MERC_BODY_NAME";
             stats.baseMaxHealth = 110f;
             body.AddComponent<HealthComponent>();
 
@@ -232,6 +232,12 @@ namespace RoR2
 
 namespace RoR2.Skills
 {
+    public static class SkillCatalog
+    {
+        public static readonly HashSet<SkillDef> skillDefs = new HashSet<SkillDef>();
+        public static readonly HashSet<SkillFamily> skillFamilies = new HashSet<SkillFamily>();
+    }
+
     public class SkillDef : ScriptableObject
     {
         public string skillName, skillNameToken, skillDescriptionToken, activationStateMachineName;

@@ -1,6 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): named objects, game objects with components and child
-// transforms, resources by path, materials holding a texture per property, and PNG-sized textures.
-using System;
+// Stand-in for the Unity engine (UnityEngine).
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -18,14 +16,11 @@ namespace UnityEngine
             GameObject copy = Copy(original, null, copies);
             foreach (Object part in copies.Values)
             {
-                for (Type type = part.GetType(); type != typeof(Object); type = type.BaseType)
+                foreach (FieldInfo field in part.GetType().GetFields())
                 {
-                    foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    if (field.GetValue(part) is Object value && copies.TryGetValue(value, out Object mapped))
                     {
-                        if (field.GetValue(part) is Object value && copies.TryGetValue(value, out Object mapped))
-                        {
-                            field.SetValue(part, mapped);
-                        }
+                        field.SetValue(part, mapped);
                     }
                 }
             }
@@ -118,13 +113,7 @@ namespace UnityEngine
     {
         public byte r, g, b, a;
 
-        public Color32(byte r, byte g, byte b, byte a)
-        {
-            this.r = r;
-            this.g = g;
-            this.b = b;
-            this.a = a;
-        }
+        public Color32(byte r, byte g, byte b, byte a) => (this.r, this.g, this.b, this.a) = (r, g, b, a);
     }
 
     public class Renderer : Component
@@ -161,7 +150,7 @@ namespace UnityEngine
 
     public class Texture : Object
     {
-        public int width, height, anisoLevel;
+        public int width, anisoLevel;
         public TextureWrapMode wrapMode;
         public FilterMode filterMode;
     }
@@ -172,15 +161,14 @@ namespace UnityEngine
 
         public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) { }
 
-        // Takes PNG bytes and sizes the texture from their header; refuses anything else.
+        // Takes PNG bytes and the width from their header; refuses anything else.
         public bool LoadImage(byte[] data)
         {
-            if (data.Length < 24 || !data.Take(8).SequenceEqual(PngSignature))
+            if (data.Length < 20 || !data.Take(8).SequenceEqual(PngSignature))
             {
                 return false;
             }
             width = data[16] << 24 | data[17] << 16 | data[18] << 8 | data[19];
-            height = data[20] << 24 | data[21] << 16 | data[22] << 8 | data[23];
             return true;
         }
     }

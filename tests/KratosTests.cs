@@ -2,7 +2,9 @@ using System.Linq;
 using System.Reflection;
 using BepInEx;
 using EntityStates;
+using EntityStates.Commando.CommandoWeapon;
 using RoR2;
+using RoR2.Skills;
 using UnityEngine;
 using Xunit;
 using Logger = BepInEx.Logging.Logger;
@@ -113,8 +115,9 @@ namespace KratosMod.Tests
                 ("KRATOS_OLYMPUS_DESC", 10f, InterruptPriority.Skill, typeof(BladeOfOlympusState)),
             }, Skills(KratosPlugin.BodyPrefab).Select(s => (s.skillDef.skillDescriptionToken, s.skillDef.baseRechargeInterval,
                 s.skillDef.interruptPriority, EntityStateCatalog.InstantiateState(s.skillDef.activationState).GetType())));
-            Assert.All(Skills(KratosPlugin.BodyPrefab), s => Assert.Equal((s.skillDef, "Weapon", 1),
-                (Assert.Single(s.skillFamily.variants).skillDef, s.skillDef.activationStateMachineName, s.skillDef.baseMaxStock)));
+            Assert.All(Skills(KratosPlugin.BodyPrefab), s => Assert.Equal((s.skillDef, "Weapon", 1, true),
+                (Assert.Single(s.skillFamily.variants).skillDef, s.skillDef.activationStateMachineName, s.skillDef.baseMaxStock,
+                SkillCatalog.skillDefs.Contains(s.skillDef) && SkillCatalog.skillFamilies.Contains(s.skillFamily))));
         }
 
         [Theory]
@@ -159,6 +162,8 @@ namespace KratosMod.Tests
             Assert.IsType<Idle>(Use(kratos, slot).outer.state);
 
             Assert.Equal(Enumerable.Repeat((damage, force), shots), BulletAttack.fired.Select(shot => (shot.damage, shot.force)));
+            // The stock states keep their settings.
+            Assert.Equal(0, FireShotgun.bulletCount + FireBarrage.baseBulletCount);
         }
 
         [Fact]
